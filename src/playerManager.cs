@@ -725,7 +725,7 @@ public class playerManager : MonoBehaviour
                     a.placedgrid.loseObject(a);
                     Destroy(a.gameObject);
                     ownedRunics.Remove(r);
-                    r.placedgrid.loseObject(a);
+                    r.placedgrid.loseObject(r);
                     Destroy(r.gameObject);
                     starupAcquired = true;
                     return true;
@@ -756,7 +756,7 @@ public class playerManager : MonoBehaviour
             miningAbility = miningAbility,
         };
         string jsondata = JsonUtility.ToJson(pd);
-        using(StreamWriter writer = new StreamWriter(Application.streamingAssetsPath + "\\" + "playerData.json")){
+        using(StreamWriter writer = new StreamWriter(Application.streamingAssetsPath + "/" + "playerData.json")){
             writer.WriteLine(jsondata);
             writer.Close();
             writer.Dispose();
@@ -774,7 +774,7 @@ public class playerManager : MonoBehaviour
     public string ReadData()
 	{
 		string jsondata;
-		using(StreamReader reader = File.OpenText(Application.streamingAssetsPath + "\\" + "playerData.json"))
+		using(StreamReader reader = File.OpenText(Application.streamingAssetsPath + "/" + "playerData.json"))
 		{
 			jsondata = reader.ReadToEnd();
 			reader.Close();

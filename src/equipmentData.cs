@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class equipmentData
+{
+    public string equipmentID;
+    public abstractSkill appliedSkill;
+}

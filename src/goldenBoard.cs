@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class goldenBoard : abstractAbility
+{
+    
+    void Awake()
+    {
+        abilityID = "goldenBoard";
+        casttype = abilityType.passive;
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class goldenFinger : abstractAbility
+{
+    
+    void Awake()
+    {
+        abilityID = "goldenFinger";
+        casttype = abilityType.passive;
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class tidalCall : abstractAbility
+{
+    
+    void Awake()
+    {
+        abilityID = "tidalCall";
+        casttype = abilityType.onCall;
+    }
+}
