@@ -30,7 +30,6 @@ public class KnapsackPanel : MonoBehaviour
                 return false;
             }
             ui.selectedRunic.equipped1 = e;
-            ui.selectRunic(ui.selectedRunic);
             return true;
         });
     }

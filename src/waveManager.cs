@@ -10,8 +10,8 @@ public class waveManager : MonoBehaviour
     public static int waveNumber = 0;
     public float waveAttack;
     public float waveHealth;
-    public float baseAttack = 2;
-    public float baseHealth = 20;
+    public float baseAttack = 1;
+    public float baseHealth = 10;
     public float bufferTime = 10;
     public int bossEvery = 5;
     public List<GameObject> enemy;
