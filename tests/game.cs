@@ -10,7 +10,7 @@ using Xunit;
 /// <summary>
 /// The scene as the start builds it, over a StreamingAssets folder of the test's own.
 /// </summary>
-public abstract class game
+public abstract class game : System.IDisposable
 {
     protected string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
     protected playerManager pm;
@@ -36,6 +36,8 @@ public abstract class game
         ui = gm.GetComponent<uiManager>();
         wm = gm.GetComponent<waveManager>();
     }
+
+    public void Dispose() => Directory.Delete(folder, true);
 
     protected static string text(string name)
     {

@@ -138,6 +138,7 @@ public class jobs : game
             useItem("Hunter");
         }
         Assert.Equal(new[] { 2, 2, 1, 1 }, owned("Hunter").Select(r => r.star).OrderDescending());
+        move(owned("Hunter", 1)[1], "board0");
         if (byShop)
         {
             while (!offers().Any(r => r.runicID == "Hunter")) ui.theShop.GetComponent<shop>().refreshOffers();
@@ -150,6 +151,7 @@ public class jobs : game
             useItem("Hunter");
         }
         Assert.Equal(new[] { 3 }, owned("Hunter").Select(r => r.star));
+        Assert.Equal("0 / 4", text("population"));
         Assert.Equal(2, Engine.objects.Count(g => g.GetComponent<runic>() && g.GetComponent<runic>().placedgrid != null));
     }
 
