@@ -26,7 +26,7 @@ public static class Program
             }
             catch (Exception e)
             {
-                Console.WriteLine("error: " + (e is TargetInvocationException ? e.InnerException : e));
+                Console.WriteLine("error: " + (e is TargetInvocationException ? e.InnerException : e).Message);
             }
         }
     }
