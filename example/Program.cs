@@ -50,7 +50,8 @@ public static class Program
     {
         foreach (MonoBehaviour m in scene.find(a[0]).GetComponents<MonoBehaviour>())
         {
-            MethodInfo method = m.GetType().GetMethods().FirstOrDefault(x => x.Name == a[1] && x.GetParameters().Length == a.Length - 2);
+            MethodInfo method = m.GetType().GetMethods().FirstOrDefault(x => x.Name == a[1] && x.GetParameters().Length == a.Length - 2
+                && x.GetParameters().All(p => p.ParameterType.IsPrimitive || p.ParameterType == typeof(string)));
             if (method == null) continue;
             object[] args = method.GetParameters().Select((p, i) => Convert.ChangeType(a[i + 2], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
             object result = method.Invoke(m, args);
