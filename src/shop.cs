@@ -20,9 +20,10 @@ public class shop : MonoBehaviour
             }
         }
         offers.Clear();
-        runic prefab = pm.startRunics[0];
+        playerManager player = pm;
+        runic prefab = player.startRunics[0];
         for(int i = 0; i < offerCount; i++){
-            runicData d = draw();
+            runicData d = draw(player);
             if(d != null){
                 prefab.runicID = d.runicID;
                 prefab.inShopOrLibrary = true;
@@ -31,14 +32,14 @@ public class shop : MonoBehaviour
         }
     }
 
-    private runicData draw(){
+    private runicData draw(playerManager player){
         float roll = UnityEngine.Random.Range(0f, 100f);
         int tier = 0;
-        while(tier < 4 && roll >= pm.drawChance[tier]){
-            roll -= pm.drawChance[tier];
+        while(tier < 4 && roll >= player.drawChance[tier]){
+            roll -= player.drawChance[tier];
             tier++;
         }
-        List<runicData> pool = pm.theAtlas.library.FindAll(d => d.tier == tier + 1);
+        List<runicData> pool = player.theAtlas.library.FindAll(d => d.tier == tier + 1);
         return pool.Count == 0 ? null : pool[UnityEngine.Random.Range(0, pool.Count)];
     }
 
