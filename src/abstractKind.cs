@@ -22,6 +22,7 @@ public class abstractKind : IComparable<abstractKind>
     public float overheal;
     public float haste;
     public float specialChance;
+    public float specialFactor;
     public float heal;
 
     public HashSet<string> uniqueRunicIDs;
@@ -75,6 +76,13 @@ public class abstractKind : IComparable<abstractKind>
             chance[i] += specialChance * kindLevel;
         }
         return chance;
+    }
+
+    public float[] calcSpecialAttackFactor(float[] factor){
+        for(int i = 0; i < factor.Length; i++){
+            factor[i] += specialFactor * kindLevel;
+        }
+        return factor;
     }
 
     public float getStatsBonus(int index){

@@ -307,11 +307,11 @@ public class playerManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Souls are checked and deducted first, then each ore type in index order. Call canAfford
-    /// beforehand to check without spending.
+    /// Souls and every ore type are checked first, so a failed purchase spends nothing; then souls
+    /// and each ore type are deducted in index order.
     /// </summary>
     public bool purchase(float soul, float[] mines){
-        if(this.soul < soul){
+        if(!canAfford(soul, mines)){
             return false;
         }
         this.soul -= soul;
@@ -577,7 +577,7 @@ public class playerManager : MonoBehaviour
     public float[] calcSpecialAttackFactor(float[] factor, string[] kinds){
         foreach(string s in kinds){
             if(kindsList.ContainsKey(s)){
-                factor = ((abstractKind)kindsList[s]).calcSpecialAttackChance(factor);
+                factor = ((abstractKind)kindsList[s]).calcSpecialAttackFactor(factor);
             }
         }
         return factor;

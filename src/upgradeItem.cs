@@ -122,15 +122,14 @@ public class upgradeItem : MonoBehaviour
     public void setPrice(float[] priceArr)
     {
         cashrequired = priceArr;
-        // Here maxLevel is the array length, whereas Start sets it to length minus one.
-        maxLevel = cashrequired.Length;
+        maxLevel = cashrequired.Length - 1;
         updateTexts();
     }
 
     public void setStat(float[] statsArr)
     {
         stat = statsArr;
-        maxLevel = stat.Length;
+        maxLevel = stat.Length - 1;
         updateTexts();
     }
 }

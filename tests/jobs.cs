@@ -38,6 +38,7 @@ public class jobs : game
         scene.click("Sharpness");
         scene.click("Workshop");
         Assert.Equal(new[] { 1, 1, 0 }, new[] { 0, 1, 8 }.Select(i => pm.ownedTechTree.nodes[i].level));
+        Assert.False(pm.purchase(1, new float[] { 1, 1, 0, 0, 0 }));
         Assert.Equal(new[] { "3", "0" }, new[] { text("souls"), text("ore 0") });
         scene.click("close tech tree");
         Assert.True(ui.menuCanvas.activeSelf);

@@ -61,7 +61,7 @@ public class rules : game
         for (int i = 2; i < 5; i++) move(owned()[i], "board" + i);
         Assert.Equal((1, 0), (pm.getCountLevel("Mystic"), pm.getCountLevel("Human")));
         Assert.Equal(new float[] { 6, 7 }, pm.calcSpecialAttackChance(new float[] { 1, 2 }, new[] { "Mystic", "Human" }));
-        Assert.Equal(new float[] { 5 }, pm.calcSpecialAttackFactor(new float[] { 0 }, new[] { "Mystic" }));
+        Assert.Equal(new float[] { 0.5f }, pm.calcSpecialAttackFactor(new float[] { 0 }, new[] { "Mystic" }));
         Assert.Equal(0.1f, pm.getHasteBonus(new[] { "Elf", "Dwarf" }), 4);
 
         pm.setElementVitality(10);
@@ -76,5 +76,12 @@ public class rules : game
         armor.setStat(new float[] { 0, 50 });
         armor.setPrice(new float[] { 0, 7 });
         Assert.Equal(new[] { "$ 7", "+0 %" }, new[] { text("armor price"), text("armor stat") });
+        upgradeItem health = pm.ingameworkshop.upgradeItems[2];
+        health.setPrice(new float[] { 0, 7 });
+        health.setStat(new float[] { 0, 50 });
+        pm.getCash(14);
+        scene.click("armor upgrade");
+        scene.click("health upgrade");
+        Assert.Equal(new[] { "MAX", "+50 %", "MAX", "+50 %" }, new[] { text("armor price"), text("armor stat"), text("health price"), text("health stat") });
     }
 }
