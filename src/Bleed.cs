@@ -26,7 +26,7 @@ public class Bleed : power
     /// </summary>
     public override void triggerEndOfSecond(){
         if(owner != null){
-            owner.delayLoseHealth((float)stacks , 0.1f, source, true);
+            owner.delayLoseHealth(stacks , 0.1f, source, true);
         }
         if(stacks <= 0){
             removePower();

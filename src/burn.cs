@@ -23,7 +23,7 @@ public class burn : power
 
     public override void triggerEndOfSecond(){
         if(owner != null){
-            owner.delayLoseHealth((float)stacks , 0.1f, source, false);
+            owner.delayLoseHealth(stacks , 0.1f, source, false);
         }
         // Integer halving each second: 5 stacks deal 5, 2 and 1, then the power is removed at 0.
         stacks /= 2;
