@@ -37,10 +37,10 @@ public class Bleed : power
     /// The mirrored form is a regen with the same stacks and source.
     /// </summary>
     public override power mirror(){
-        regen regineat = ScriptableObject.CreateInstance<regen>();
-        regineat.stacks = stacks;
-        regineat.source = source;
-        return regineat;
+        regen regenPower = ScriptableObject.CreateInstance<regen>();
+        regenPower.stacks = stacks;
+        regenPower.source = source;
+        return regenPower;
     }
 
     public override Color getPowerIndicatorColor(){

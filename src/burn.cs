@@ -33,10 +33,10 @@ public class burn : power
     }
 
     public override power mirror(){
-        regen regineat = ScriptableObject.CreateInstance<regen>();
-        regineat.stacks = stacks;
-        regineat.source = source;
-        return regineat;
+        regen regenPower = ScriptableObject.CreateInstance<regen>();
+        regenPower.stacks = stacks;
+        regenPower.source = source;
+        return regenPower;
     }
 
     public override Color getPowerIndicatorColor(){

@@ -177,10 +177,10 @@ public class uiManager : MonoBehaviour
         {
             // The ring is found lazily by the clone name of a spawned grid, so this fails if no
             // "upgradeGrid(Clone)" exists when the first hold arrives.
-            GameObject test2 = GameObject.Find("upgradeGrid(Clone)");
-            print(test2);
-            GameObject _c = test2.transform.Find("Canvas").gameObject;
-            longHoldRing = _c.transform.Find("Image").gameObject;
+            GameObject upgradeGrid = GameObject.Find("upgradeGrid(Clone)");
+            print(upgradeGrid);
+            GameObject canvas = upgradeGrid.transform.Find("Canvas").gameObject;
+            longHoldRing = canvas.transform.Find("Image").gameObject;
         }
 
         // Zero means no hold in progress and a time past the total means the hold is done; both
