@@ -25,7 +25,7 @@ public class techtreeManager : MonoBehaviour
 
     public void buy(abstractNode n){
         playerManager pm = GameObject.Find("implicitPlayer").GetComponent<playerManager>();
-        if(n.level >= n.maxLevel || !pm.canAfford(n.soulCost, n.oreCost) || !pm.purchase(n.soulCost, n.oreCost)){
+        if(n.level >= n.maxLevel || !pm.purchase(n.soulCost, n.oreCost)){
             return;
         }
         n.level += 1;
