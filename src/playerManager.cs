@@ -317,10 +317,6 @@ public class playerManager : MonoBehaviour
         this.soul -= soul;
         ui.updateSoulInfo(this.soul);
         for(int i=0; i<this.mines.Length; i++){
-            if(this.mines[i] < mines[i]){
-                ui.updateMinesInfo(this.mines);//placed here to update mine numbers
-                return false;
-            }
             this.mines[i] -= mines[i];
         }
         ui.updateMinesInfo(this.mines);
